@@ -58,9 +58,9 @@ namespace VVVV.Nodes
                 int x = input[16] * 256 + input[18];
                 int y = input[17] * 256 + input[19];
 
-                // Position is only updated when x <= 1920 or y <= 1080, then scaled so 1920 by
+                // Position is only updated when x <= 1920 and y <= 1080, then scaled so 1920 by
                 // 1080 maps to 1 by 1.
-                if (x <= 1920 || y <= 1080)
+                if (x <= 1920 && y <= 1080)
                 {
                     FOutputPosition[0] = new Vector2D(x / 1920.0f, y / 1080.0f);
                 }

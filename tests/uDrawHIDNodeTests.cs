@@ -82,6 +82,14 @@ namespace uDrawHIDTests
         }
 
         [Fact]
+        public void PositionIsOnlySetOnTheTablet()
+        {
+            Evaluate((16, 3), (18, 192), (17, 2), (19, 28));
+            Evaluate((16, 255), (18, 255), (17, 1), (19, 244));
+            Assert.Equal(new Vector2D(0.5, 0.5), Pin<Vector2D>("Position"));
+        }
+
+        [Fact]
         public void AccelerometerIsClampedToZeroToOne()
         {
             Evaluate((20, 0), (21, 0), (22, 255), (23, 255), (24, 236), (25, 1));
