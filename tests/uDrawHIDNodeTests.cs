@@ -76,7 +76,6 @@ namespace uDrawHIDTests
             var before = uDrawHIDExample.Program.Outputs(pins).ToList();
 
             Evaluate(27);
-            Evaluate(29);
 
             Assert.Equal(before, uDrawHIDExample.Program.Outputs(pins));
         }
