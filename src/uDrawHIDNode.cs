@@ -140,7 +140,7 @@ namespace VVVV.Nodes
                     FOutputAddButtons[1] = 0;
 
 
-                if ((input[2] & 20) > 0)
+                if ((input[2] & 16) > 0)
                     FOutputAddButtons[2] = 1;
                 else
                     FOutputAddButtons[2] = 0;

@@ -36,12 +36,15 @@ namespace uDrawHIDTests
         [Fact]
         public void DecodesEveryOutputOfAReport()
         {
-            Evaluate((1, 5), (2, 6), (3, 2), (12, 201), (13, 51), (14, 255), (16, 3), (17, 2), (18, 192), (19, 28),
+            Evaluate((1, 5), (2, 18), (3, 2), (12, 201), (13, 51), (14, 255), (16, 3), (17, 2), (18, 192), (19, 28),
                      (21, 2), (22, 245), (23, 1), (24, 13), (25, 2));
 
             Assert.Equal(new[] { "Position: (0.5, 0.5)", "Touch Type: 3", "Pen Pressure: 1", "MultiTouch Distance: 0.2",
                                  "MultiTouch Angle: 10", "DPad: 3", "Buttons: 1 0 1 0", "Additional Buttons: 0 1 1",
                                  "Accelerometer: (0.5, 0.25, 0.75)" }, uDrawHIDExample.Program.Outputs(pins));
+
+            Evaluate((2, 4));
+            Assert.Contains("Additional Buttons: 0 0 0", uDrawHIDExample.Program.Outputs(pins));
         }
 
         [Fact]
