@@ -147,7 +147,7 @@ namespace VVVV.Nodes
    
 
                 // Direct decoding of HID messages for tablet flippage 
-                float accelX = (float)(input[20] | input[21] << 8);
+                float accelX = input[20] | input[21] << 8;
 
                 // X-axis
                 if (accelX < 490f) accelX = 490f;
@@ -156,13 +156,13 @@ namespace VVVV.Nodes
                 if (accelX > 534f) accelX = 534f;
 
                 // Y-axis
-                float accelY = (float)(input[22] | input[23] << 8);
+                float accelY = input[22] | input[23] << 8;
 
                 if (accelY < 490f) accelY = 490f;
                 if (accelY > 534f) accelY = 534f;
 
                 // Z-axis
-                float accelZ = (float)(input[24] | input[25] << 8);
+                float accelZ = input[24] | input[25] << 8;
 
                 // Z uses a range two higher than X and Y, 492 to 536.
                 if (accelZ < 492f) accelZ = 492f;
